@@ -118,6 +118,35 @@ namespace FcXpam_0
 		}		//Boolean InitServer(string objURI) --
 
 		//==============================================================================================
+		/// <summary>
+		/// リモートクライアントとして初期化します.
+		/// </summary>
+		/// <param name="url">接続先オブジェクトのURL（tcp://サーバー:ポートNo/objURI または ipc://ポート名/objURI）</param>
+		
+		/// <returns>設定ができた場合 true.</returns>
+		
+		[return:MarshalAs(UnmanagedType.U1)]
+		public bool InitClient(string url) {
+			IChannelSender chanel;
+			bool InitClient_ret;
+			InitClient_ret = false;    //戻り値初期化
+
+			chanel = CreateClientChannel();
+			m_clientChannel = chanel;
+			if (null != chanel)
+			{
+				//クライアントチャンネルとして登録
+				ChannelServices.RegisterChannel(chanel, false);
+				//サーバーが公開したオブジェクトのプロキシを取得
+				_remote = (Xpam_0Remote)Activator.GetObject(typeof(Xpam_0Remote), url);
+
+				InitClient_ret = true;
+			}
+
+			return InitClient_ret;
+		}		//Boolean InitClient(string url) --
+
+		//==============================================================================================
 
 		/// <summary>
 		/// リモートサーバーへの疎通確認.

@@ -29,6 +29,15 @@ namespace FcXpam_0
 			return new TcpClientChannel(dic, null);
 		}		//IChannelSender CreateClientChannel()
 
+		//TCPサーバーチャンネルの生成
+		protected override IChannelReceiver CreateServerChannel(){
+			IDictionary dic;
+
+			dic = new Hashtable();
+			dic["port"] = this.PortNo;
+			return new TcpServerChannel(dic, new BinaryServerFormatterSinkProvider());
+		}		//IChannelReceiver CreateServerChannel()
+
 		//--------------------------------------------------------------------------------------------
 		//プロパティ
 

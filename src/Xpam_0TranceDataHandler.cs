@@ -7,6 +7,7 @@ namespace FcXpam_0
 	{
 		public Xpam_0Manager.TranceDataEventHandler Handler;
 		private unsafe void* m_pParam;
+		private unsafe void* m_Func;
 
 		public unsafe Xpam_0TranceDataHandler() {
 			m_pParam = null;
