@@ -32,6 +32,15 @@ namespace FcXpam_0.Tests
 			Assert.Null(ServeAndConnect("tcp://127.0.0.1:" + Peer.FreePort() + "/Xpam_0", handler: false).Call(3, Hello));
 		}
 
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void ServesAndCallsOverIpc(bool service) {
+			Xpam_0RemoteResult r = ServeAndConnect("ipc://Xpam_0Test" + service + "/Xpam_0", service: service).Call(1, Hello);
+			Assert.Equal(6, r.GetStatus());
+			Assert.Equal(new byte[] { 0x6F, 0x6C, 0x6C, 0x65, 0x68 }, r.GetData());
+		}
+
 		[Fact]
 		public void ServedObjectOutlivesItsLease() {
 			Peer client = ServeAndConnect("tcp://127.0.0.1:" + Peer.FreePort() + "/Xpam_0", shortLease: true);
