@@ -50,12 +50,14 @@ namespace FcXpam_0.Tests
 			LifetimeServices.LeaseManagerPollTime = TimeSpan.FromMilliseconds(200);
 		}
 
-		// url のオブジェクトを公開する。handler があれば、受け取ったデータを逆順にし、コマンド番号＋長さを状態で返す
+		// url のオブジェクトを公開する。handler があれば Xpam_0TranceDataHandler に保持したコールバックで、受け取ったデータを逆順にし、コマンド番号＋長さを状態で返す
 		public bool Serve(string url, bool handler, bool service) {
 			m_manager = Make(url);
 			m_manager.SetServiceMode(service);
 			if (handler) {
-				m_manager.OnTranceData0 += Reverse;
+				Xpam_0TranceDataHandler h = new Xpam_0TranceDataHandler();
+				h.Handler = Reverse;
+				m_manager.OnTranceData0 += h.Handler;
 			}
 			return m_manager.InitServer(url.Split('/')[3]);
 		}
