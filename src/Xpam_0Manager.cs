@@ -181,6 +181,7 @@ namespace FcXpam_0
 			op.DontFragment = true;
 
 			isConnect =(p.Send(server,6000, bs, op).Status == IPStatus.Success);
+			p.Dispose();
 
 			return isConnect;
 		}		//Boolean CheckConnect(string server,Int32 portNo) --
