@@ -83,31 +83,27 @@ namespace FcXpam_0
 		
 		[return:MarshalAs(UnmanagedType.U1)]
 		public bool InitServer(string objURI) {
-			IChannelReceiver chanel;
-			Xpam_0Remote remote;
 			bool InitServer_ret;
 			InitServer_ret = false;    //戻り値初期化
 
 			//デフォルトではサーバー用チャンネルは登録されない
-			chanel = CreateServerChannel();
-			m_servChannel = chanel;
-			if (null != chanel)
+			m_servChannel = CreateServerChannel();
+			if (null != m_servChannel)
 			{
 				//サーバーチャンネルとして登録
-				ChannelServices.RegisterChannel(chanel, false);
+				ChannelServices.RegisterChannel(m_servChannel, false);
 				//サービスインスタンスとして　接続してきたクライアントに返す
 				RemotingConfiguration.RegisterWellKnownServiceType(typeof(Xpam_0Remote), "Xpam0Remote",WellKnownObjectMode.Singleton);
 
 				//ファクトリメソッドを使わないとAppDomain間で受け渡しするときにInfiniteSponsorクラスが読み込まれていないので例外が発生する
 
 				//クライアントから呼び出すオブジェクトを登録
-				remote = new Xpam_0Remote();
-				_remote = remote;
-				if (null != remote) {
-					remote.OnTrance += new Xpam_0Remote.CallEventHandler(OnTranceDataCore);
+				_remote = new Xpam_0Remote();
+				if (null != _remote) {
+					_remote.OnTrance += new Xpam_0Remote.CallEventHandler(OnTranceDataCore);
 					//全てのインスタンスをサーバーで保持する。(宣言がないクラスのnewはサーバーに複製せず、クライアント側で行ってしまうらしい・・・)
-					RemotingServices.Marshal(remote, objURI, typeof(Xpam_0Remote));
-					InfiniteSponsorFactory.CreateSponsor(remote);  //リモート上のオブジェクトが寿命を迎えないようにする
+					RemotingServices.Marshal(_remote, objURI, typeof(Xpam_0Remote));
+					InfiniteSponsorFactory.CreateSponsor(_remote);  //リモート上のオブジェクトが寿命を迎えないようにする
 
 					InitServer_ret = true;
 				}
@@ -127,16 +123,14 @@ namespace FcXpam_0
 		
 		[return:MarshalAs(UnmanagedType.U1)]
 		public bool InitClient(string url) {
-			IChannelSender chanel;
 			bool InitClient_ret;
 			InitClient_ret = false;    //戻り値初期化
 
-			chanel = CreateClientChannel();
-			m_clientChannel = chanel;
-			if (null != chanel)
+			m_clientChannel = CreateClientChannel();
+			if (null != m_clientChannel)
 			{
 				//クライアントチャンネルとして登録
-				ChannelServices.RegisterChannel(chanel, false);
+				ChannelServices.RegisterChannel(m_clientChannel, false);
 				//サーバーが公開したオブジェクトのプロキシを取得
 				_remote = (Xpam_0Remote)Activator.GetObject(typeof(Xpam_0Remote), url);
 
