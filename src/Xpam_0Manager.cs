@@ -210,14 +210,14 @@ namespace FcXpam_0
 		/// <summary>
 		/// リモート側から受け取ったコールバックのブリッジ.
 		/// </summary>
-		/// <param name="value0">コマンド番号</param>
-		/// <param name="value1">受け取ったデータ</param>
+		/// <param name="cmd">コマンド番号</param>
+		/// <param name="data">受け取ったデータ</param>
 		/// <returns>登録されたハンドラの返り値。ハンドラがなければ null</returns>
 		[System.Runtime.CompilerServices.SpecialName]
-		protected Xpam_0RemoteResult raise_OnTranceData0(int value0, byte[] value1) {
+		protected Xpam_0RemoteResult raise_OnTranceData0(int cmd, byte[] data) {
 			TranceDataEventHandler ev = _onTranceData0;
 			if (ev != null) {
-				return ev(value0, value1);
+				return ev(cmd, data);
 			} else {
 				return null;
 			}
@@ -234,14 +234,14 @@ namespace FcXpam_0
 		/// リモートサーバーが受け取ったデータから呼び出すデリゲート
 		/// </summary>
 		private Xpam_0RemoteResult OnTranceDataCore(object sender, int cmd, byte[] data) {
-			TranceDataEventHandler h1;
+			TranceDataEventHandler ev;
 			Xpam_0RemoteResult OnTranceDataCore_ret;
 
-			h1 = _onTranceData0;
-			if (h1 != null)
+			ev = _onTranceData0;
+			if (ev != null)
 			{
 				//再度COMに制御を渡す。
-				OnTranceDataCore_ret =  h1(cmd, data);
+				OnTranceDataCore_ret =  ev(cmd, data);
 			}else{
 				OnTranceDataCore_ret = null;
 			}
